@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace seltano.Tests
+{
+    // What the tests share: the message boxes, the register file and fresh databases.
+    static class Boxes
+    {
+        // Runs call and answers each message box it opens with the next reply, from this thread:
+        // the timer ticks inside the box's own message loop. Returns the boxes' captions.
+        public static List<string> answer(Action call, params DialogResult[] replies)
+        {
+            List<string> captions = new List<string>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.DialogResult == DialogResult.None && captions.Count < replies.Length)
+                    {
+                        captions.Add(f.Text);
+                        f.DialogResult = replies[captions.Count - 1];
+                        break;
+                    }
+            };
+            timer.Start();
+            try { call(); } finally { timer.Stop(); }
+            return captions;
+        }
+
+        public static string register = Path.Combine(Application.StartupPath, "database_docentes.norvaza");
+
+        // a database loaded from the register file, emptied, whose finalizer won't save it later
+        public static database fresh()
+        {
+            database d = new database();
+            GC.SuppressFinalize(d);
+            d.registros.Clear();
+            return d;
+        }
+
+        public static docentes docente(int ident, string nombre, string categoria)
+        {
+            return new docentes { ident = ident, nombre = nombre, categoria = categoria };
+        }
+    }
+}
