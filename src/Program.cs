@@ -70,11 +70,12 @@ namespace seltano
 
             lk = Console.ReadKey(true);
 
-            // Only numeric-keypad keys are recognised. The digit keys on the main keyboard do
-            // nothing and just redraw the menu.
+            // The digit keys on the main keyboard and on the numeric keypad choose the same
+            // option. Other keys just redraw the menu.
             switch( lk.Key )
             {
                 // add new register
+                case ConsoleKey.D1:
                 case ConsoleKey.NumPad1:
                     // object receivng content to 
                     docentes d = getDocente();
@@ -84,22 +85,27 @@ namespace seltano
                     // addDocente stores nothing.
                     break;
                 // remove
+                case ConsoleKey.D2:
                 case ConsoleKey.NumPad2:
                     db.removeDocente();
                     break;
                 // wipe out all registers
+                case ConsoleKey.D3:
                 case ConsoleKey.NumPad3:
                     db.RemoveAll();
                     break;
                 // list all
+                case ConsoleKey.D4:
                 case ConsoleKey.NumPad4:
                     db.Lista();
                     break;
                 // print all
+                case ConsoleKey.D5:
                 case ConsoleKey.NumPad5:
                     db.Imprime();
                     break;
                 // save all changes and reload
+                case ConsoleKey.D6:
                 case ConsoleKey.NumPad6:
                     // The register is saved first and then reloaded, so the file is read back and
                     // replaces the in-memory copy.
@@ -236,20 +242,23 @@ namespace seltano
             {
                 Console.CursorLeft = x;
                 Console.CursorTop = y;
-                // Keys other than NumPad1–3 and Escape are ignored, and the loop waits for another
-                // key.
+                // Keys other than 1–3 (main keyboard or keypad) and Escape are ignored, and the loop
+                // waits for another key.
                 switch( Console.ReadKey( true ).Key )
                 {
+                    case ConsoleKey.D1:
                     case ConsoleKey.NumPad1:
                         r = Enum.GetName(typeof(docentes.licencia), 1);
                         Console.Write( r );
                         loop = false;
                         break;
+                    case ConsoleKey.D2:
                     case ConsoleKey.NumPad2:
                         r = Enum.GetName(typeof(docentes.licencia), 2);
                         Console.Write(r);
                         loop = false;
                         break;
+                    case ConsoleKey.D3:
                     case ConsoleKey.NumPad3:
                         r = Enum.GetName(typeof(docentes.licencia), 3);
                         Console.Write(r);

@@ -1,0 +1,96 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace seltano.Tests
+{
+    // The program as a user runs it: Docentes.exe under mono in a terminal of a tmux server of the
+    // test's own, typed at with send-keys and read with capture-pane.
+    public class MenuTests
+    {
+        const string server = "docentes-menu-test";
+
+        static string tmux(string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("tmux", "-L " + server + " " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return p.ExitCode == 0 ? output : null;
+            }
+        }
+
+        static void keys(string keys) { tmux("send-keys -t menu " + keys); }
+
+        // waits a bounded time for text on the screen, and returns the screen
+        static string waitFor(string text)
+        {
+            string screen = "";
+            for (int i = 0; i < 150; i++, Thread.Sleep(200))
+                if ((screen = tmux("capture-pane -p -t menu") ?? "").Contains(text)) return screen;
+            throw new TimeoutException("'" + text + "' not shown on:\n" + screen);
+        }
+
+        static void start(string folder)
+        {
+            tmux("new-session -d -s menu -x 120 -y 40 -c \"" + folder + "\" \"env TERM=xterm DISPLAY=" + Environment.GetEnvironmentVariable("DISPLAY")
+                + " MONO_IOMAP=all mono Docentes.exe\"");
+            waitFor("Pulse opción de menú");
+        }
+
+        static void add(string ident, string nombre, string categoria)
+        {
+            keys("1");
+            waitFor("Nuevo docente.");
+            keys(ident + " Enter \"" + nombre + "\" Enter " + categoria);
+            waitFor("Opciones de menú");
+        }
+
+        // the rows of the list (option 4), white space folded, after which Escape goes back
+        static string[] list()
+        {
+            keys("4");
+            string[] lines = waitFor("Pulse la tecla -Escape-").Split('\n');
+            keys("Escape");
+            waitFor("Opciones de menú");
+            return lines.SkipWhile(l => !l.Contains("-----")).Skip(1).TakeWhile(l => !l.Contains("Pulse la tecla"))
+                .Select(l => Regex.Replace(l.Trim(), @"\s+", " ")).Where(l => l != "").ToArray();
+        }
+
+        [Fact]
+        public void digits_add_list_save_and_leave_and_the_register_loads_again()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "docentes-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(typeof(database).Assembly.Location, Path.Combine(folder, "Docentes.exe"));
+            string[] rows = { "57 Ana Ruiz Doctorado", "1,234 Bruno Diaz Magister" };
+            try
+            {
+                start(folder);
+                add("1234", "Bruno Diaz", "2");
+                add("57", "Ana Ruiz", "3");
+                add("99", "Nadie Cancelado", "Escape");
+                Assert.Equal(rows, list());
+
+                keys("6");
+                waitFor("Opciones de menú");
+                keys("Escape");
+                for (int i = 0; i < 150 && tmux("has-session -t menu") != null; i++) Thread.Sleep(200);
+                Assert.True(File.Exists(Path.Combine(folder, "database_docentes.norvaza")));
+
+                start(folder);
+                Assert.Equal(rows, list());
+            }
+            finally
+            {
+                tmux("kill-server");
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
