@@ -176,9 +176,9 @@ namespace seltano
 
             foreach( KeyValuePair< string, docentes > registro in bTree )
             {
-                // Values of 10,000,000 or more format to 10 or more characters, which gives a
-                // cursor position of zero or below. Console.CursorLeft throws on a negative value.
-                Console.CursorLeft = ( 10 - registro.Value.ident.ToString( "#,##0" ).Length );
+                // Values of 10,000,000 or more format to 10 or more characters and start at column
+                // 0: the column never goes below it, where Console.CursorLeft would throw.
+                Console.CursorLeft = Math.Max( 0, 10 - registro.Value.ident.ToString( "#,##0" ).Length );
                 Console.Write( registro.Value.ident.ToString( "#,##0" ) );
                 Console.CursorLeft = 15;
                 Console.Write( registro.Value.nombre );

@@ -68,12 +68,13 @@ namespace seltano.Tests
             string folder = Path.Combine(Path.GetTempPath(), "docentes-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             File.Copy(typeof(database).Assembly.Location, Path.Combine(folder, "Docentes.exe"));
-            string[] rows = { "57 Ana Ruiz Doctorado", "1,234 Bruno Diaz Magister" };
+            string[] rows = { "57 Ana Ruiz Doctorado", "1,234 Bruno Diaz Magister", "123,456,789 Carla Gil Especialista" };
             try
             {
                 start(folder);
                 add("1234", "Bruno Diaz", "2");
                 add("57", "Ana Ruiz", "3");
+                add("123456789", "Carla Gil", "1");
                 add("99", "Nadie Cancelado", "Escape");
                 Assert.Equal(rows, list());
 
