@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace seltano
@@ -22,6 +23,8 @@ namespace seltano
         private float leftPos = 0;
         private float topPos = 0;
         private float linesPerPage = 0;
+        // rows already printed on earlier pages
+        private int printed = 0;
 
         // build and send this document to the printer
         public printer()
@@ -118,16 +121,15 @@ namespace seltano
             }
             else
             {
-                foreach( KeyValuePair<string, docentes> item in Program.db.registros )
+                foreach( KeyValuePair<string, docentes> item in Program.db.registros.Skip( printed ) )
                 {
                     // if we are at very first position print data header
                     if( lineNo == 0 )
                     {
                         // print header
                         topPos = ( lineNo * printerFont.GetHeight(ev.Graphics) );
-                        // The header is drawn whenever lineNo returns to 0, so it repeats after
-                        // each page's worth of rows. HasMorePages is never set, though, so every
-                        // row lands on this same single page.
+                        // The header is drawn whenever lineNo is 0, that is at the top of each
+                        // page.
                         ev.Graphics.DrawString("Ident", printerFont, Brushes.Black, tabulador[0] , topPos );
                         ev.Graphics.DrawString("Nombre", printerFont, Brushes.Black, tabulador[1], topPos );
                         ev.Graphics.DrawString("Titulación", printerFont, Brushes.Black, tabulador[2], topPos );
@@ -154,13 +156,16 @@ namespace seltano
                     ev.Graphics.DrawString( item.Value.categoria.ToString(), printerFont, Brushes.Black, tabulador[2], topPos ); 
 
                     // decide if we already print all data to one single page
+                    printed += 1;
                     lineNo += 1;
                     // linesPerPage is a float. For example, a 900-unit margin height with a
                     // 15-unit line gives 60, so the reset happens after row 60.
                     if ( lineNo >= linesPerPage )
                     {
-                        // start again from the header line
+                        // start again from the header line, on a new page when rows remain
                         lineNo = 0;
+                        ev.HasMorePages = printed < Program.db.registros.Count;
+                        break;
                     }
                     else
                     {

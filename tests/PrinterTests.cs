@@ -21,7 +21,7 @@ namespace seltano.Tests
             for (int i = 0; i < 300; i++, Thread.Sleep(200))
             {
                 string pdf = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").Except(before).FirstOrDefault() : null;
-                if (pdf != null && run("pdfinfo", pdf).Contains("Pages:")) return pdf;
+                if (pdf != null && run("pdfinfo", "\"" + pdf + "\"").Contains("Pages:")) return pdf;
             }
             throw new TimeoutException("no PDF in " + folder);
         }
@@ -47,6 +47,20 @@ namespace seltano.Tests
             string text = run("pdftotext", "-layout \"" + print() + "\" -");
             foreach (string s in new[] { "Ana Ruiz", "Magister", "Luis Gil", "Doctorado" })
                 Assert.Contains(s, text);
+        }
+
+        [Fact]
+        public void rows_past_a_full_page_go_on_a_second_page_under_the_header()
+        {
+            Program.db.registros.Clear();
+            for (int i = 1; i <= 80; i++)
+                Program.db.addDocente(docente(i, "Docente " + i.ToString("00"), "Magister"));
+
+            string pdf = print();
+            Assert.Matches(@"Pages:\s+2\n", run("pdfinfo", "\"" + pdf + "\""));
+            string second = run("pdftotext", "-layout -f 2 -l 2 \"" + pdf + "\" -").TrimStart();
+            Assert.StartsWith("Ident", second);
+            Assert.Contains("Docente 80", second);
         }
     }
 }
