@@ -1,5 +1,5 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -11,6 +11,10 @@ namespace seltano.Tests
 {
     public class DatabaseTests
     {
+        // a type outside the set that the register's binder allows
+        [Serializable]
+        public class intruso : docentes { }
+
         [Fact]
         public void add_stores_under_the_upper_cased_name_and_asks_on_a_duplicate()
         {
@@ -49,11 +53,13 @@ namespace seltano.Tests
             d.addDocente(docente(1, "Ana", "Especialista"));
             d.addDocente(docente(2, "Luis", "Doctorado"));
 
+            string clone = Path.Combine(Application.StartupPath, "clone_database_docentes.norvaza");
+            File.Delete(clone);
             Assert.Equal(new[] { "Eliminar", "Clonar" }, answer(d.RemoveAll, DialogResult.Yes, DialogResult.Yes));
             Assert.Empty(d.registros);
             Assert.Empty(new database().registros);
 
-            File.Copy(Path.Combine(Application.StartupPath, "clone_database_docentes.norvaza"), register, true);
+            File.Copy(clone, register, true);
             Assert.Equal(new[] { "ANA", "LUIS" }, new database().registros.Keys);
         }
 
@@ -70,8 +76,9 @@ namespace seltano.Tests
             Assert.Equal(new[] { "ANA:1234:Magister", "LUIS:57:Doctorado" },
                 e.registros.Select(r => r.Key + ":" + r.Value.ident + ":" + r.Value.categoria));
 
+            SortedDictionary<string, docentes> foreign = new SortedDictionary<string, docentes> { { "ANA", new intruso() } };
             using (FileStream fs = File.Create(register))
-                new BinaryFormatter().Serialize(fs, new ArrayList { "ANA" });
+                new BinaryFormatter().Serialize(fs, foreign);
             Assert.False(e.openDatabase());
             Assert.Equal(2, e.registros.Count);
         }
