@@ -25,7 +25,7 @@ fi
 
 # the printer: CUPS with a CUPS-PDF queue, made the default
 if ! lpstat -r 2>/dev/null | grep -q "is running"; then
-    cupsd
+    cupsd </dev/null >/dev/null 2>&1
     for i in $(seq 50); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.2; done
 fi
 lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -v cups-pdf:/ -E -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
