@@ -34,11 +34,17 @@ namespace seltano.Tests
 
         public static string register = Path.Combine(Application.StartupPath, "database_docentes.norvaza");
 
-        // a database loaded from the register file, emptied, whose finalizer won't save it later
-        public static database fresh()
+        // a database loaded from the register file, whose finalizer won't save it later
+        public static database loaded()
         {
             database d = new database();
             GC.SuppressFinalize(d);
+            return d;
+        }
+
+        public static database fresh()
+        {
+            database d = loaded();
             d.registros.Clear();
             return d;
         }

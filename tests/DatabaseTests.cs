@@ -57,10 +57,10 @@ namespace seltano.Tests
             File.Delete(clone);
             Assert.Equal(new[] { "Eliminar", "Clonar" }, answer(d.RemoveAll, DialogResult.Yes, DialogResult.Yes));
             Assert.Empty(d.registros);
-            Assert.Empty(new database().registros);
+            Assert.Empty(loaded().registros);
 
             File.Copy(clone, register, true);
-            Assert.Equal(new[] { "ANA", "LUIS" }, new database().registros.Keys);
+            Assert.Equal(new[] { "ANA", "LUIS" }, loaded().registros.Keys);
         }
 
         [Fact]
@@ -71,8 +71,7 @@ namespace seltano.Tests
             d.addDocente(docente(57, "Luis", "Doctorado"));
             Assert.True(d.closeDatabase());
 
-            database e = new database();
-            GC.SuppressFinalize(e);
+            database e = loaded();
             Assert.Equal(new[] { "ANA:1234:Magister", "LUIS:57:Doctorado" },
                 e.registros.Select(r => r.Key + ":" + r.Value.ident + ":" + r.Value.categoria));
 
