@@ -162,8 +162,7 @@ namespace seltano
                     // 15-unit line gives 60, so the reset happens after row 60.
                     if ( lineNo >= linesPerPage )
                     {
-                        // start again from the header line, on a new page when rows remain
-                        lineNo = 0;
+                        // page full: the rows left go on a new page, which starts with the header
                         ev.HasMorePages = printed < Program.db.registros.Count;
                         break;
                     }
