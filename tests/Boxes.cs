@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace seltano.Tests
 {
-    // What the tests share: the message boxes, the register file and fresh databases.
+    // What the tests share: the message boxes, the register file, fresh databases and commands.
     static class Boxes
     {
         // Runs call and answers each message box it opens with the next reply, from this thread:
@@ -47,6 +48,18 @@ namespace seltano.Tests
             database d = loaded();
             d.registros.Clear();
             return d;
+        }
+
+        // runs a command and returns what it printed, or null when it failed
+        public static string run(string command, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(command, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return p.ExitCode == 0 ? output : null;
+            }
         }
 
         public static docentes docente(int ident, string nombre, string categoria)

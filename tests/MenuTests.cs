@@ -1,10 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
+using static seltano.Tests.Boxes;
 
 namespace seltano.Tests
 {
@@ -14,16 +14,7 @@ namespace seltano.Tests
     {
         const string server = "docentes-menu-test";
 
-        static string tmux(string arguments)
-        {
-            ProcessStartInfo info = new ProcessStartInfo("tmux", "-L " + server + " " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (Process p = Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return p.ExitCode == 0 ? output : null;
-            }
-        }
+        static string tmux(string arguments) { return run("tmux", "-L " + server + " " + arguments); }
 
         static void keys(string keys) { tmux("send-keys -t menu " + keys); }
 

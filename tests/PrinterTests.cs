@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -21,20 +20,9 @@ namespace seltano.Tests
             for (int i = 0; i < 300; i++, Thread.Sleep(200))
             {
                 string pdf = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").Except(before).FirstOrDefault() : null;
-                if (pdf != null && run("pdfinfo", "\"" + pdf + "\"").Contains("Pages:")) return pdf;
+                if (pdf != null && run("pdfinfo", "\"" + pdf + "\"") != null) return pdf;
             }
             throw new TimeoutException("no PDF in " + folder);
-        }
-
-        static string run(string command, string arguments)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(command, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (Process p = Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output;
-            }
         }
 
         [Fact]
