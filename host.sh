@@ -18,7 +18,11 @@ fi
 
 # the display for the message boxes
 if [ -z "$DISPLAY" ]; then
-    [ -e /tmp/.X11-unix/X99 ] || { Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 & }
+    # an Xvfb that is gone can leave its lock and socket behind
+    if ! kill -0 $(cat /tmp/.X99-lock 2>/dev/null) 2>/dev/null; then
+        rm -f /tmp/.X99-lock /tmp/.X11-unix/X99
+        Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
+    fi
     export DISPLAY=:99
     for i in $(seq 50); do [ -e /tmp/.X11-unix/X99 ] && break; sleep 0.2; done
 fi
