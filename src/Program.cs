@@ -137,21 +137,16 @@ namespace seltano
             Console.WriteLine( "................................" );
             Console.WriteLine();
 
-            // last cursor position predicate
-            int c;
             // y vertical coordinate storing
-            int[] x = new int[3];
-            
-            // save y position prior to any avto operation
-            c = Console.CursorTop;
+            int[] y = new int[3];
 
             // Each row for a field is recorded before its label is printed. The input is later
             // written at column 25 on the same row.
-            x[0] = Console.CursorTop;
+            y[0] = Console.CursorTop;
             Console.WriteLine("Ident:" );
-            x[1] = Console.CursorTop;
+            y[1] = Console.CursorTop;
             Console.WriteLine("Nombre: " );
-            x[2] = Console.CursorTop;
+            y[2] = Console.CursorTop;
             Console.WriteLine("Categoría: ");
 
             Console.WriteLine();
@@ -167,13 +162,13 @@ namespace seltano
 
             // The input must be a whole number from 1 to int.MaxValue. Zero, negatives and text
             // are asked for again.
-            getDoc.ident = readInt( x[0], 25, 1, int.MaxValue );
+            getDoc.ident = readInt( y[0], 25, 1, int.MaxValue );
 
             // The name is not checked. A null (end of input) would make addDocente throw when it
             // upper-cases the name.
-            getDoc.nombre = readString( x[1], 25 );
+            getDoc.nombre = readString( y[1], 25 );
     
-            getDoc.categoria = readCategoria( x[2], 25 );
+            getDoc.categoria = readCategoria( y[2], 25 );
 
             return getDoc;
         }
