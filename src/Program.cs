@@ -212,16 +212,11 @@ namespace seltano
         // method local, read new naming
         public static string readString(int y, int x)
         {
-            // return value
-            string r = "";
-
             // position cursor
             Console.CursorTop = y;
             Console.CursorLeft = x;
             // read entry
-            r = Console.ReadLine();
-
-            return r;
+            return Console.ReadLine();
         }
 
         // method locall, read category code

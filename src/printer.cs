@@ -204,10 +204,6 @@ namespace seltano
             // scan printers installed
             for (int i= 0; i < PrinterSettings.InstalledPrinters.Count; i++)
             {
-                // This line is built but never printed. The same text is written below in two
-                // parts.
-                string line = (i + 1).ToString() + ".-  " + PrinterSettings.InstalledPrinters[i];
-
                 pls.Add(PrinterSettings.InstalledPrinters[i]);
 
                 Console.Write((i + 1).ToString() + ".-  ");
@@ -245,9 +241,7 @@ namespace seltano
                     }
                     catch (Exception e)
                     {
-                        string message = e.Message;
-                        DialogResult r;
-                        r = MessageBox.Show("Error producido en el intento de asignar impresora por defecto para este documento.\r\n" + message, "PRINTERS", MessageBoxButtons.OK);
+                        MessageBox.Show("Error producido en el intento de asignar impresora por defecto para este documento.\r\n" + e.Message, "PRINTERS", MessageBoxButtons.OK);
                     }
 
                     loop = false;
@@ -262,8 +256,7 @@ namespace seltano
         {
             // Reads the name currently set on the document. Before any selection, that is the
             // system default printer.
-            string dp = doc.PrinterSettings.PrinterName;
-            return( dp );
+            return doc.PrinterSettings.PrinterName;
         }
     }
 }
