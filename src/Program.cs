@@ -155,7 +155,7 @@ namespace seltano
             Console.WriteLine("**  Categorías  **");
             Console.WriteLine();
             int i = 0;
-            // The numbers shown match the enum values 1–3, which readCategoria relies on.
+            // The numbers shown match the enum values 1–3 and the keys that readCategoria takes.
             foreach (string nombres in Enum.GetNames(typeof(docentes.licencia))) { i++; Console.WriteLine( i.ToString() + ".-  " + nombres ); }
             Console.WriteLine();
             Console.WriteLine("Escape en categoría cancela el registro de este dato." );
@@ -238,19 +238,19 @@ namespace seltano
                 {
                     case ConsoleKey.D1:
                     case ConsoleKey.NumPad1:
-                        r = Enum.GetName(typeof(docentes.licencia), 1);
+                        r = docentes.licencia.Especialista.ToString();
                         Console.Write( r );
                         loop = false;
                         break;
                     case ConsoleKey.D2:
                     case ConsoleKey.NumPad2:
-                        r = Enum.GetName(typeof(docentes.licencia), 2);
+                        r = docentes.licencia.Magister.ToString();
                         Console.Write(r);
                         loop = false;
                         break;
                     case ConsoleKey.D3:
                     case ConsoleKey.NumPad3:
-                        r = Enum.GetName(typeof(docentes.licencia), 3);
+                        r = docentes.licencia.Doctorado.ToString();
                         Console.Write(r);
                         loop = false;
                         break;
