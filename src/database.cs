@@ -87,7 +87,7 @@ namespace seltano
             closeDatabase();
         }
 
-        /* @method addDocencia ##
+        /* @method addDocente ##
          * add a docente (teacher) to database
          */
         

@@ -65,7 +65,7 @@ namespace seltano
                     // single printer, the system default is used without asking.
                     r = MessageBox.Show( "La impresora por defecto es: " + getDefaultPrinter() + "\r\n\r\nDesea seleccionar otra impresora para este documento ?", "IMPRESORA", MessageBoxButtons.YesNo ); 
 
-                    // use selectPrinters exclisde method
+                    // use selectPrinter exclisde method
                     if (r == DialogResult.Yes) selectPrinter();
                 }     
                 
@@ -159,7 +159,7 @@ namespace seltano
                     printed += 1;
                     lineNo += 1;
                     // linesPerPage is a float. For example, a 900-unit margin height with a
-                    // 15-unit line gives 60, so the reset happens after row 60.
+                    // 15-unit line gives 60, so the page ends after row 60.
                     if ( lineNo >= linesPerPage )
                     {
                         // page full: the rows left go on a new page, which starts with the header
@@ -179,7 +179,7 @@ namespace seltano
             Console.Clear();
         }
 
-        /* @method selectPrinters
+        /* @method selectPrinter
          * show a list of printers owned by this computer
          * to properly select it before print start
          */
