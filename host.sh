@@ -11,6 +11,7 @@ command -v cupsd >/dev/null || need="$need cups"
 [ -e /usr/lib/cups/backend/cups-pdf ] || need="$need printer-driver-cups-pdf"
 command -v pdftotext >/dev/null || need="$need poppler-utils"
 command -v tmux >/dev/null || need="$need tmux"
+command -v xdotool >/dev/null || need="$need xdotool"
 if [ -n "$need" ]; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y $need

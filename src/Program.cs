@@ -28,7 +28,7 @@ namespace seltano
 
             // close all active resources on bye
             Console.Clear();
-            // Saves the register on exit. The finalizer will save it once more later.
+            // Saves the register on exit; a failed save is told to the user.
             db.Dispose();
         }
 
@@ -108,9 +108,8 @@ namespace seltano
                 case ConsoleKey.D6:
                 case ConsoleKey.NumPad6:
                     // The register is saved first and then reloaded, so the file is read back and
-                    // replaces the in-memory copy.
-                    db.closeDatabase();
-                    db.openDatabase();
+                    // replaces the in-memory copy. A failed save is told, and the copy is kept.
+                    if (db.closeDatabase()) db.openDatabase();
                     break;
                 // exit ::
                 case ConsoleKey.Escape:

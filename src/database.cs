@@ -59,8 +59,14 @@ namespace seltano
 
         public database()
         {
-            // open database was pervious saved to harddisk
-            openDatabase();
+            // open database was pervious saved to harddisk; a file that can't be read is left
+            // as it is: the program stops before anything could overwrite it
+            if (!openDatabase())
+            {
+                GC.SuppressFinalize(this);
+                MessageBox.Show("No es posible leer la base de datos.\r\n" + incidencia + "\r\n\r\nLa aplicación se cerrará sin modificarla.", "DATA_BASE", MessageBoxButtons.OK);
+                Environment.Exit(1);
+            }
         }
 
         #endregion
@@ -75,8 +81,7 @@ namespace seltano
 
         ~database()
         {
-            // The finalizer also writes the file. Main already calls Dispose, so the register is
-            // saved twice on a normal exit.
+            // The finalizer writes the file only when Dispose was never called.
             Dispose();
         }
          
@@ -84,6 +89,7 @@ namespace seltano
         public void Dispose()
         {
             //  dispose all resources considered in this database object
+            GC.SuppressFinalize(this);
             closeDatabase();
         }
 
@@ -223,8 +229,13 @@ namespace seltano
                 if( r == DialogResult.Yes)
                 {
                     // The clone is written from the current in-memory register before it is
-                    // replaced. Unsaved additions are therefore included in the backup.
-                    cloneDataBase();
+                    // replaced. Unsaved additions are therefore included in the backup. A clone
+                    // that fails is told, and nothing is wiped.
+                    if (!cloneDataBase())
+                    {
+                        MessageBox.Show("No ha sido posible crear la copia de seguridad.\r\n" + incidencia + "\r\n\r\nNo se elimina ningún registro.", "Clonar", MessageBoxButtons.OK);
+                        return;
+                    }
                 }
                 // creates a new, void btree that kill all previous
                 this.bTree = new SortedDictionary<string, docentes>(); 
@@ -278,7 +289,7 @@ namespace seltano
                 catch(Exception e)
                 {
                     // Failure is reported only through the return value and incidencia. The
-                    // constructor ignores both.
+                    // constructor then tells the user and stops the program.
                     b = false;
                     this.incidencia = e.Message;
                 }
@@ -307,7 +318,7 @@ namespace seltano
                 try
                 {
                     // bulding File Stream class instance to be used
-                    using (FileStream fs = new FileStream(fileDB, FileMode.Truncate, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    using (FileStream fs = new FileStream(fileDB + ".tmp", FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                     {
                         // prepare binary formatter
                         BinaryFormatter bf = new BinaryFormatter();
@@ -318,13 +329,16 @@ namespace seltano
                         // close file stream ops
                         fs.Close();
                     }
+                    // the saved file is replaced only by a whole new copy
+                    File.Replace(fileDB + ".tmp", fileDB, null);
                 }
                 catch (Exception e)
                 {
-                    // Truncate empties the existing file before anything is written. If
-                    // serialising then fails, the file may be left empty or partly written.
+                    // The new copy is written beside the file, so a failure leaves the saved
+                    // file as it was. The user is told.
                     retVal = false;
                     this.incidencia = e.Message;
+                    MessageBox.Show("No ha sido posible guardar la base de datos.\r\n" + e.Message, "DATA_BASE", MessageBoxButtons.OK);
                 }
             }
             else
@@ -348,9 +362,10 @@ namespace seltano
                 catch (Exception e)
                 {
                     // OpenOrCreate is used only when the file is missing, so there is no old
-                    // content to overwrite here.
+                    // content to overwrite here. The user is told.
                     retVal = false;
                     this.incidencia = e.Message;
+                    MessageBox.Show("No ha sido posible guardar la base de datos.\r\n" + e.Message, "DATA_BASE", MessageBoxButtons.OK);
                 }
             }
             // return to callet method
@@ -378,7 +393,7 @@ namespace seltano
                 try
                 {
                     // bulding File Stream class instance to be used
-                    using ( FileStream fs = new FileStream(fileDB, FileMode.Truncate, FileAccess.ReadWrite, FileShare.ReadWrite ) )
+                    using ( FileStream fs = new FileStream(fileDB + ".tmp", FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite ) )
                     {
                         // prepare binary formatter
                         BinaryFormatter bf = new BinaryFormatter();
@@ -389,6 +404,8 @@ namespace seltano
                         // close file stream ops
                         fs.Close();
                     }
+                    // the old clone is replaced only by a whole new copy
+                    File.Replace(fileDB + ".tmp", fileDB, null);
                 }
                 catch (Exception e)
                 {
@@ -418,8 +435,7 @@ namespace seltano
                 }
                 catch (Exception e)
                 {
-                    // A failed clone does not stop RemoveAll, which goes on to wipe and save the
-                    // empty register.
+                    // A failed clone stops RemoveAll before it wipes the register.
                     retVal = false;
                     this.incidencia = e.Message;
                 }

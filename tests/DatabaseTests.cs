@@ -47,7 +47,7 @@ namespace seltano.Tests
         }
 
         [Fact]
-        public void remove_all_saves_an_empty_register_and_a_clone_of_the_old_one()
+        public void remove_all_saves_an_empty_register_and_a_clone_of_the_old_one_but_wipes_nothing_when_the_clone_fails()
         {
             database d = fresh();
             d.addDocente(docente(1, "Ana", "Especialista"));
@@ -55,6 +55,11 @@ namespace seltano.Tests
 
             string clone = Path.Combine(Application.StartupPath, "clone_database_docentes.norvaza");
             File.Delete(clone);
+            Directory.CreateDirectory(clone);
+            try { Assert.Equal(new[] { "Eliminar", "Clonar", "Clonar" }, answer(d.RemoveAll, DialogResult.Yes, DialogResult.Yes, DialogResult.OK)); }
+            finally { Directory.Delete(clone); }
+            Assert.Equal(2, d.registros.Count);
+
             Assert.Equal(new[] { "Eliminar", "Clonar" }, answer(d.RemoveAll, DialogResult.Yes, DialogResult.Yes));
             Assert.Empty(d.registros);
             Assert.Empty(loaded().registros);
@@ -64,7 +69,7 @@ namespace seltano.Tests
         }
 
         [Fact]
-        public void save_and_reload_keeps_the_teachers_and_refuses_foreign_types()
+        public void save_and_reload_keeps_the_teachers_tells_a_failed_save_and_refuses_foreign_types()
         {
             database d = fresh();
             d.addDocente(docente(1234, "Ana", "Magister"));
@@ -75,11 +80,20 @@ namespace seltano.Tests
             Assert.Equal(new[] { "ANA:1234:Magister", "LUIS:57:Doctorado" },
                 e.registros.Select(r => r.Key + ":" + r.Value.ident + ":" + r.Value.categoria));
 
+            // the new copy can't be written: the user is told and the saved file stays whole
+            d.addDocente(docente(3, "Carla", "Especialista"));
+            Directory.CreateDirectory(register + ".tmp");
+            try { Assert.Equal(new[] { "DATA_BASE" }, answer(d.Dispose, DialogResult.OK)); }
+            finally { Directory.Delete(register + ".tmp"); }
+            Assert.Equal(2, loaded().registros.Count);
+
             SortedDictionary<string, docentes> foreign = new SortedDictionary<string, docentes> { { "ANA", new intruso() } };
             using (FileStream fs = File.Create(register))
                 new BinaryFormatter().Serialize(fs, foreign);
             Assert.False(e.openDatabase());
             Assert.Equal(2, e.registros.Count);
+            // a register that can't be read stops the program's start
+            File.Delete(register);
         }
     }
 }

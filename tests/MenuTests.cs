@@ -27,11 +27,30 @@ namespace seltano.Tests
             throw new TimeoutException("'" + text + "' not shown on:\n" + screen);
         }
 
-        static void start(string folder)
+        // a folder of the test's own that holds the program
+        static string copy()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "docentes-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(typeof(database).Assembly.Location, Path.Combine(folder, "Docentes.exe"));
+            return folder;
+        }
+
+        static void launch(string folder)
         {
             tmux("new-session -d -s menu -x 120 -y 40 -c \"" + folder + "\" \"env TERM=xterm DISPLAY=" + Environment.GetEnvironmentVariable("DISPLAY")
                 + " MONO_IOMAP=all mono Docentes.exe\"");
+        }
+
+        static void start(string folder)
+        {
+            launch(folder);
             waitFor("Pulse opción de menú");
+        }
+
+        static void waitForExit()
+        {
+            for (int i = 0; i < 150 && tmux("has-session -t menu") != null; i++) Thread.Sleep(200);
         }
 
         static void add(string ident, string nombre, string categoria)
@@ -56,9 +75,7 @@ namespace seltano.Tests
         [Fact]
         public void digits_add_list_save_and_leave_and_the_register_loads_again()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "docentes-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.Copy(typeof(database).Assembly.Location, Path.Combine(folder, "Docentes.exe"));
+            string folder = copy();
             string[] rows = { "57 Ana Ruiz Doctorado", "1,234 Bruno Diaz Magister", "123,456,789 Carla Gil Especialista" };
             try
             {
@@ -72,11 +89,35 @@ namespace seltano.Tests
                 keys("6");
                 waitFor("Opciones de menú");
                 keys("Escape");
-                for (int i = 0; i < 150 && tmux("has-session -t menu") != null; i++) Thread.Sleep(200);
+                waitForExit();
                 Assert.True(File.Exists(Path.Combine(folder, "database_docentes.norvaza")));
 
                 start(folder);
                 Assert.Equal(rows, list());
+            }
+            finally
+            {
+                tmux("kill-server");
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void an_unreadable_register_is_told_and_left_as_it_was()
+        {
+            string folder = copy();
+            string file = Path.Combine(folder, "database_docentes.norvaza");
+            File.WriteAllText(file, "no es un registro");
+            try
+            {
+                launch(folder);
+                string box = null;
+                for (int i = 0; i < 150 && (box = run("xdotool", "search --onlyvisible --name ^DATA_BASE$")) == null; i++) Thread.Sleep(200);
+                Assert.NotNull(box);
+                run("xdotool", "key Return");
+                waitForExit();
+                Assert.Null(tmux("has-session -t menu"));
+                Assert.Equal("no es un registro", File.ReadAllText(file));
             }
             finally
             {
