@@ -71,6 +71,8 @@ namespace seltano
                 
                 // print (page)
                 doc.Print();
+                // release the font's handle
+                printerFont.Dispose();
 
 
             }
@@ -114,10 +116,11 @@ namespace seltano
             // long names in a fixed-width font.
             tabulador[2] = (tabulador[1] + ev.Graphics.MeasureString("AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA", printerFont).Width);
 
-            // The empty case only shows a message, so the page that gets printed is blank.
+            // The empty case shows a message and cancels the print job.
             if( Program.db.registros.Count == 0 )
             {
                 MessageBox.Show("La base de datos no idpsone de ningún registro\r\nNo puede generarse documento de impresión.", "DATA_BASE", MessageBoxButtons.OK );
+                ev.Cancel = true;
             }
             else
             {
@@ -214,8 +217,7 @@ namespace seltano
             loop = true;
             do
             {
-                // Exactly one non-Escape key is read. The loop ends after it whether it was valid
-                // or not.
+                // Keys are read until Escape or the number of a listed printer.
                 k = Console.ReadKey( true );
                 // test for escape key
                 if( k.Key == ConsoleKey.Escape )
@@ -230,21 +232,20 @@ namespace seltano
                     try
                     {
                         // Non-digit keys throw a FormatException here, which shows the error box.
-                        // A digit outside the valid range is ignored, and the default printer
-                        // stays selected.
+                        // A digit outside the valid range is ignored. Either way, another key is
+                        // read.
                         int option = int.Parse(c.ToString());
                         if ( option >= 1 && option <= pls.Count )
                         {
                             // assign pls list to printsettings object
                             doc.PrinterSettings.PrinterName = pls[option - 1];
+                            loop = false;
                         }
                     }
                     catch (Exception e)
                     {
                         MessageBox.Show("Error producido en el intento de asignar impresora por defecto para este documento.\r\n" + e.Message, "PRINTERS", MessageBoxButtons.OK);
                     }
-
-                    loop = false;
                 }
             } while (loop);
         }
