@@ -335,10 +335,9 @@ namespace seltano
                 catch (Exception e)
                 {
                     // The new copy is written beside the file, so a failure leaves the saved
-                    // file as it was. The user is told.
+                    // file as it was.
                     retVal = false;
                     this.incidencia = e.Message;
-                    MessageBox.Show("No ha sido posible guardar la base de datos.\r\n" + e.Message, "DATA_BASE", MessageBoxButtons.OK);
                 }
             }
             else
@@ -362,12 +361,13 @@ namespace seltano
                 catch (Exception e)
                 {
                     // OpenOrCreate is used only when the file is missing, so there is no old
-                    // content to overwrite here. The user is told.
+                    // content to overwrite here.
                     retVal = false;
                     this.incidencia = e.Message;
-                    MessageBox.Show("No ha sido posible guardar la base de datos.\r\n" + e.Message, "DATA_BASE", MessageBoxButtons.OK);
                 }
             }
+            // a failed save, either way, is told to the user
+            if (!retVal) MessageBox.Show("No ha sido posible guardar la base de datos.\r\n" + incidencia, "DATA_BASE", MessageBoxButtons.OK);
             // return to callet method
             return retVal;
         }
